@@ -1,0 +1,7 @@
+namespace MHW.Mod
+{
+    public interface IEmpty
+    {
+        bool IsEmpty();
+    }
+}
