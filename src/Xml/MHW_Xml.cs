@@ -160,13 +160,14 @@ namespace MHW.Mod.Xml
         /// <summary>
         /// Read calls this after loading and Save does not, so Save writes the lists in their
         /// current order. Steps, then the groups in each step, then the plugins in each group are
-        /// ordered by name, ignoring case. A list whose order is Unspecified keeps its file order.
+        /// ordered by name, ignoring case. A list whose order is Explicit or Unspecified keeps its file
+        /// order.
         /// </summary>
         public void Sort()
         {
             if (InstallSteps != null)
             {
-                if (InstallSteps.Order != OrderEnum.Unspecified && InstallSteps.Items != null)
+                if (InstallSteps.Order != OrderEnum.Unspecified && InstallSteps.Order != OrderEnum.Explicit && InstallSteps.Items != null)
                 {
                     // List.Sort is not stable, so steps whose names are equal ignoring case may
                     // change places. A null Name compares lower than any other name.
@@ -188,7 +189,7 @@ namespace MHW.Mod.Xml
                     {
                         if (step.OptionalFileGroups != null && step.OptionalFileGroups.Items != null)
                         {
-                            if (step.OptionalFileGroups.Order != OrderEnum.Unspecified)
+                            if (step.OptionalFileGroups.Order != OrderEnum.Unspecified && step.OptionalFileGroups.Order != OrderEnum.Explicit)
                             {
                                 step.OptionalFileGroups.Items.Sort((ModPluginGroup o1, ModPluginGroup o2) =>
                                 {
@@ -206,7 +207,7 @@ namespace MHW.Mod.Xml
                             {
                                 if (group.Plugins != null && group.Plugins.Items != null)
                                 {
-                                    if (group.Plugins.Order != OrderEnum.Unspecified)
+                                    if (group.Plugins.Order != OrderEnum.Unspecified && group.Plugins.Order != OrderEnum.Explicit)
                                     {
                                         group.Plugins.Items.Sort((ModPlugin o1, ModPlugin o2) =>
                                         {

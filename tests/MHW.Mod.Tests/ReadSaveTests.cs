@@ -159,6 +159,27 @@ namespace MHW.Mod.Tests
         }
 
         [Fact]
+        public void ReadKeepsExplicitOrderAndSortsByName()
+        {
+            const string plugins = "<plugin name='b' /><plugin name='A' /><plugin name='c' />";
+            ModuleConfiguration config = ModuleConfiguration.Read(TempFile("<config><installSteps>"
+                + "<installStep name='b step'><optionalFileGroups order='Ascending'>"
+                + "<group name='b'><plugins order='Descending'>" + plugins + "</plugins></group>"
+                + "<group name='A'><plugins order='Explicit'>" + plugins + "</plugins></group>"
+                + "<group name='c'><plugins>" + plugins + "</plugins></group></optionalFileGroups></installStep>"
+                + "<installStep name='A step'><optionalFileGroups order='Explicit'>"
+                + "<group name='b' /><group name='A' /><group name='c' /></optionalFileGroups></installStep>"
+                + "<installStep name='c step' /></installSteps></config>"));
+            Assert.Equal("b step,A step,c step", string.Join(",", config.InstallSteps.Items));
+            PluginGroupList sorted = config.InstallSteps[0].OptionalFileGroups;
+            Assert.Equal("A,b,c", string.Join(",", sorted.Items));
+            Assert.Equal("b,A,c", string.Join(",", sorted[0].Plugins.Items));
+            Assert.Equal("c,b,A", string.Join(",", sorted[1].Plugins.Items));
+            Assert.Equal("b,A,c", string.Join(",", sorted[2].Plugins.Items));
+            Assert.Equal("b,A,c", string.Join(",", config.InstallSteps[1].OptionalFileGroups.Items));
+        }
+
+        [Fact]
         public void ReadAndSaveFailures()
         {
             Assert.Null(ModuleConfiguration.Read(TempFile(null)));
