@@ -22,9 +22,9 @@ namespace MHW.Mod.Xml
         /// </summary>
         public ModuleConfiguration()
         {
-            Name = (ModuleTitle)"未命名";
+            Name = "未命名";
             Version = "1.0";
-            Author = (CData)"";
+            Author = "";
             _namespace = "https://modbox.example/MHWModConfig.xsd";
         }
 
@@ -1126,7 +1126,7 @@ namespace MHW.Mod.Xml
         {
             TypeDescriptor = new PluginTypeDescriptor()
             {
-                Type = (PluginType)PluginTypeEnum.Optional
+                Type = PluginTypeEnum.Optional
             };
         }
         public bool IsEmpty()
