@@ -327,7 +327,7 @@ namespace MHW.Mod.Xml
     }
     #endregion
 
-    #region col1
+    #region collections
     public class FileList : List<FileSystemItem> { }
 
     public class ConditionFlagList : List<ConditionFlag>
@@ -1237,9 +1237,9 @@ namespace MHW.Mod.Xml
             return element.Name;
         }
 
-        public static implicit operator PluginType(PluginTypeEnum var)
+        public static implicit operator PluginType(PluginTypeEnum name)
         {
-            return new PluginType(var);
+            return new PluginType(name);
         }
     }
     public class DependencyPattern : IEmpty
